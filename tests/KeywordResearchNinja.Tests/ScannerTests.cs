@@ -1,3 +1,4 @@
+using System.Reflection;
 using KeywordResearchNinja.Concrete;
 using KeywordResearchNinja.Entities;
 using Xunit;
@@ -52,6 +53,15 @@ namespace KeywordResearchNinja.Tests
             scanner.Reset();
             Assert.Equal(0, scanner.Count);
             Assert.False(scanner.Active);
+        }
+
+        [Fact]
+        public void ResponseWithoutStartMarkerGivesNoText()
+        {
+            // eBay's answer for a term with no suggestions has no "sug" list
+            var stringFromTo = typeof(Scanner).GetMethod("StringFromTo", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal("", stringFromTo.Invoke(null, new object[] { "nil({\"res\":{\"categories\":[]}})", "sug\":[", "]" }));
+            Assert.Equal("ninja a", stringFromTo.Invoke(null, new object[] { "{\"sug\":[\"ninja a\"]}", "sug\":[\"", "\"" }));
         }
     }
 }

@@ -435,6 +435,7 @@ namespace KeywordResearchNinja.Concrete
         private static String StringFromTo(String SearchString, String FromString, String ToString)
         {
             int fromPos = SearchString.IndexOf(FromString);
+            if (fromPos < 0) return "";
             int toPos = SearchString.IndexOf(ToString, fromPos + FromString.Length);
 
             String result = SearchString.Substring(fromPos, toPos - fromPos);

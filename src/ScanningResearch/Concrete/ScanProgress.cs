@@ -250,7 +250,7 @@ namespace KeywordResearchNinja.Concrete
             var routes_list = json_serializer.DeserializeObject(page);
             var items = (object[])((object[])routes_list)[1];
 
-            for (int i = 1; i < items.Length; i++)
+            for (int i = 0; i < items.Length; i++)
             {
                 string keyWord = (string)items[i];
 
@@ -276,7 +276,7 @@ namespace KeywordResearchNinja.Concrete
             var routes_list = json_serializer.DeserializeObject(page);
             var items = (object[])((object[])routes_list)[1];
 
-            for (int i = 1; i < items.Length; i++)
+            for (int i = 0; i < items.Length; i++)
             {
                 string keyWord = (string)items[i];
 
@@ -302,7 +302,7 @@ namespace KeywordResearchNinja.Concrete
             var routes_list = json_serializer.DeserializeObject(page);
             var items = (object[])((object[])routes_list)[1];
 
-            for (int i = 1; i < items.Length; i++)
+            for (int i = 0; i < items.Length; i++)
             {
                 string keyWord = (string)items[i];
 
@@ -326,7 +326,7 @@ namespace KeywordResearchNinja.Concrete
             page = StringFromTo(page, "sug\":[", "]");
             string[] blocks = page.Split(new string[] { "\",\"" }, StringSplitOptions.RemoveEmptyEntries);
 
-            for (int i = 1; i < blocks.Length; i++)
+            for (int i = 0; i < blocks.Length; i++)
             {
                 string keyWord = blocks[i];
                 keyWord = keyWord.Replace("\"", "");

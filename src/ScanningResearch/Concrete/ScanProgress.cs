@@ -247,8 +247,8 @@ namespace KeywordResearchNinja.Concrete
             string page = GetHTMLFromURL(URL);
 
             var json_serializer = new JavaScriptSerializer();
-            var routes_list = json_serializer.DeserializeObject(page);
-            var items = (object[])((object[])routes_list)[1];
+            var response = json_serializer.DeserializeObject(page);
+            var items = (object[])((object[])response)[1];
 
             for (int i = 0; i < items.Length; i++)
             {
@@ -273,8 +273,8 @@ namespace KeywordResearchNinja.Concrete
             string page = GetHTMLFromURL(URL);
 
             var json_serializer = new JavaScriptSerializer();
-            var routes_list = json_serializer.DeserializeObject(page);
-            var items = (object[])((object[])routes_list)[1];
+            var response = json_serializer.DeserializeObject(page);
+            var items = (object[])((object[])response)[1];
 
             for (int i = 0; i < items.Length; i++)
             {
@@ -299,8 +299,8 @@ namespace KeywordResearchNinja.Concrete
             string page = GetHTMLFromURL(URL);
 
             var json_serializer = new JavaScriptSerializer();
-            var routes_list = json_serializer.DeserializeObject(page);
-            var items = (object[])((object[])routes_list)[1];
+            var response = json_serializer.DeserializeObject(page);
+            var items = (object[])((object[])response)[1];
 
             for (int i = 0; i < items.Length; i++)
             {

@@ -11,7 +11,7 @@ namespace KeywordResearchNinja.Concrete
 {
     public class Scanner : INotifyPropertyChanged
     {
-        public int _CurrentItemIndex;
+        private int _CurrentItemIndex;
         private bool _Enabled;
         private bool _Active;
 

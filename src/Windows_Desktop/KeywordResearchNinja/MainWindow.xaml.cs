@@ -243,7 +243,6 @@ namespace KeywordResearchNinja
             // Did we find it?
             if (exResult == null)
             {
-                exResult = Result;
                 MasterResults.Add(Result);
                 ResultsView.NotifyNewResult(Result);
             }
